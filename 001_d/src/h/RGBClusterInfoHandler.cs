@@ -1,0 +1,10 @@
+namespace h {
+    using garlanix.hidppio;
+    using garlanix.hidppio.feature_8071;
+    using std;
+
+    /// <summary>
+    /// Copies native RGB cluster info into the managed form.
+    /// </summary>
+    internal unsafe delegate Feature8071.RGBClusterInfo RGBClusterInfoHandler(up* response);
+}

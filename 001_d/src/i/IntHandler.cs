@@ -1,0 +1,6 @@
+namespace i {
+    /// <summary>
+    /// Byte-to-int conversion kept separate for pairing.
+    /// </summary>
+    internal delegate int IntHandler(byte value);
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace OnboardMemoryManager
+{
+    /// <summary>
+    /// An entry point with an empty body. The Program class in Loader.cs holds the startup logic.
+    /// </summary>
+    class Sentry
+    {
+        [STAThread]
+        public static void Main()
+        {
+        }
+    }
+}
