@@ -3,8 +3,10 @@ namespace garlanix.hidppio
     /// <summary>
     /// [0x1004] Unified battery feature
     /// </summary>
-    public sealed class Feature1004 : HidppFeature
+    public sealed class Feature1004 : Feature
     {
+        public static int FeatureId = 0x1004;
+
         /// <summary>
         /// Holds the native callback type. It is kept in a field, likely so it stays referenced
         /// while native code may call it; unmanaged callers do not keep a managed delegate alive.

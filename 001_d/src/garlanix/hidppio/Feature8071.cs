@@ -3,11 +3,14 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.CompilerServices;
+using std;
 
 namespace garlanix.hidppio
 {
-		public sealed class Feature8071 : HidppFeature2
+		public sealed class Feature8071 : Feature
 		{
+			public static int FeatureId = 0x8071;
+
 			public class DeviceInfo
 			{
 				/// <summary>
