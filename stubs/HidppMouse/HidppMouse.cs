@@ -21,6 +21,12 @@ namespace StandIn
         private readonly Dictionary<int, Func<int, byte[], byte[]>> handlers = new Dictionary<int, Func<int, byte[], byte[]>>();
 
         /// <summary>
+        /// The sensor's current DPI: 0x2201 reads and sets it; the onboard profiles set it when a
+        /// profile or one of its DPI steps becomes active.
+        /// </summary>
+        private int currentDpi = 800;
+
+        /// <summary>
         /// A mouse with the lighting feature <paramref name="lightingFeatureId"/> (0x8070 or
         /// 0x8071), marked hidden from software when <paramref name="lightingHidden"/> is set.
         /// </summary>
