@@ -33,6 +33,49 @@ namespace garlanix.hidppio
         }
 
         /// <summary>
+        /// Reads which levels the device reports and whether it is rechargeable and reports its
+        /// state of charge (function 0).
+        /// </summary>
+        public async System.Threading.Tasks.Task<Capabilities> GetCapabilities()
+        {
+            var reply = await Request(0);
+            var capabilities = new Capabilities();
+            capabilities.supported_levels = reply[0];
+            capabilities.rechargeable_cap = (reply[1] & 0x01) != 0;
+            capabilities.state_of_charge_cap = (reply[1] & 0x02) != 0;
+            return capabilities;
+        }
+
+        /// <summary>
+        /// Reads the battery status (function 1).
+        /// </summary>
+        public async System.Threading.Tasks.Task<BatteryStatus> GetBatteryStatus()
+        {
+            return ReadBatteryStatus(await Request(1));
+        }
+
+        /// <summary>
+        /// Event 0 carries the same bytes as GetBatteryStatus's reply and raises
+        /// BatteryStatusBroadcast.
+        /// </summary>
+        protected internal override void OnNotification(int eventId, byte[] payload)
+        {
+            if (eventId == 0)
+            {
+                raise_BatteryStatusBroadcast(ReadBatteryStatus(payload));
+            }
+        }
+
+        private static BatteryStatus ReadBatteryStatus(byte[] payload)
+        {
+            var status = new BatteryStatus();
+            status.state_of_charge = payload[0];
+            status.battery_level = payload[1];
+            status.charging_status = (CHARGING_STATUS)payload[2];
+            return status;
+        }
+
+        /// <summary>
         /// Battery capabilities of the device.
         /// </summary>
         public class Capabilities

@@ -45,6 +45,33 @@ namespace garlanix.hidppio
         }
 
         /// <summary>
+        /// Reads the number of zones and the capabilities of the feature (function 0).
+        /// </summary>
+        public async System.Threading.Tasks.Task<Info> GetInfo()
+        {
+            var reply = await Request(0);
+            var info = new Info();
+            info.zone_count = reply[0];
+            info.nv_capabilities = (reply[1] << 8) | reply[2];
+            info.ext_capabilities = (reply[3] << 8) | reply[4];
+            return info;
+        }
+
+        /// <summary>
+        /// Reads where zone <paramref name="zone"/> sits and how many effects it has (function 1).
+        /// </summary>
+        public async System.Threading.Tasks.Task<ZoneInfo> GetZoneInfo(int zone)
+        {
+            var reply = await Request(1, (byte)zone);
+            var info = new ZoneInfo();
+            info.zone_index = reply[0];
+            info.location_effect = (LOCATION_EFFECT)((reply[1] << 8) | reply[2]);
+            info.effects_number = reply[3];
+            info.persistency_capabilities = (PERSISTENCY_CAPABILITIES)reply[4];
+            return info;
+        }
+
+        /// <summary>
         /// General information about the color LED feature.
         /// </summary>
         public class Info

@@ -11,6 +11,58 @@ namespace garlanix.hidppio
 		{
 			public static int FeatureId = 0x8071;
 
+			/// <summary>
+			/// Reads the number of RGB clusters and the capabilities of the feature: getInfo with no
+			/// cluster and no effect (0xFF, 0xFF).
+			/// </summary>
+			public async System.Threading.Tasks.Task<DeviceInfo> GetDeviceInfo()
+			{
+				var reply = await Request(0, 0xFF, 0xFF, 0);
+				var info = new DeviceInfo();
+				info.rgb_cluster_index = reply[0];
+				info.rgb_cluster_effect_index = reply[1];
+				info.rgb_cluster_count = reply[2];
+				info.nv_capabilities = (reply[3] << 8) | reply[4];
+				info.ext_capabilities = (reply[5] << 8) | reply[6];
+				info.type_of_info = TYPE_OF_INFO.GENERAL_INFO;
+				return info;
+			}
+
+			/// <summary>
+			/// Reads where cluster <paramref name="cluster"/> sits and how many effects it has: getInfo
+			/// with the cluster and no effect (0xFF).
+			/// </summary>
+			public async System.Threading.Tasks.Task<RGBClusterInfo> GetRGBClusterInfo(int cluster)
+			{
+				var reply = await Request(0, (byte)cluster, 0xFF, 0);
+				var info = new RGBClusterInfo();
+				info.rgb_cluster_index = reply[0];
+				info.rgb_cluster_effect_index = reply[1];
+				info.location_effect = (reply[2] << 8) | reply[3];
+				info.effects_number = reply[4];
+				info.display_persistency_capabilities = (RGBClusterInfo.DISPLAY_PERSISTENCY_CAPABILITIES)reply[5];
+				info.effect_persistency_capabilities = (RGBClusterInfo.EFFECT_PERSISTENCY_CAPABILITIES)reply[6];
+				info.multiled_pattern_capabilities = (RGBClusterInfo.MULTILED_PATTERN_CAPABILITIES)reply[7];
+				info.type_of_info = TYPE_OF_INFO.GENERAL_INFO;
+				return info;
+			}
+
+			/// <summary>
+			/// Reads effect <paramref name="effect"/> of cluster <paramref name="cluster"/>: its id,
+			/// capabilities and period.
+			/// </summary>
+			public async System.Threading.Tasks.Task<EffectInfo> GetEffectInfo(int cluster, int effect)
+			{
+				var reply = await Request(0, (byte)cluster, (byte)effect, 0);
+				var info = new EffectInfo();
+				info.rgb_cluster_index = reply[0];
+				info.rgb_cluster_effect_index = reply[1];
+				info.effect_id = (EFFECT_ID)((reply[2] << 8) | reply[3]);
+				info.effect_capabilities = (reply[4] << 8) | reply[5];
+				info.effect_period = (reply[6] << 8) | reply[7];
+				return info;
+			}
+
 			public class DeviceInfo
 			{
 				/// <summary>
