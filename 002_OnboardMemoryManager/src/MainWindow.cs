@@ -55,6 +55,8 @@ namespace OnboardMemoryManager
             // here.
             AddHandler(OnInterfaceShouldLockEvent, new RoutedEventHandler(onInterfaceShouldLock));
             AddHandler(OnInterfaceShouldUnlockEvent, new RoutedEventHandler(onInterfaceShouldUnlock));
+
+            Navigation_Frame.Navigate(new MainPage());
         }
         
         private void onInterfaceShouldLock(object sender, RoutedEventArgs e)

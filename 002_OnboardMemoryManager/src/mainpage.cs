@@ -6,7 +6,6 @@ namespace OnboardMemoryManager
     using System.Windows;
     using System.Windows.Controls;
 
-    using MahApps.Metro.Controls.Dialogs;
     using MahApps.Metro.Controls;
 
     using OnboardMemoryManager.Controllers;
@@ -240,7 +239,7 @@ namespace OnboardMemoryManager
                 if (device is HIDMouse)
                 {
                     // No one will select a non mouse device, select this immediately
-                    this.Dispatcher.Invoke(new Action(() =>
+                    this.Dispatcher.Invoke(new System.Action(() =>
                     {
                         DeviceComponent.SelectedDevice = device;
                     }));
@@ -253,7 +252,7 @@ namespace OnboardMemoryManager
             {
                 if (device is HIDReceiver)
                 {
-                    this.Dispatcher.Invoke(new Action(() =>
+                    this.Dispatcher.Invoke(new System.Action(() =>
                     {
                         DeviceComponent.SelectedDevice = device;
                     }));

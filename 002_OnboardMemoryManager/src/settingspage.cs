@@ -8,7 +8,6 @@ namespace OnboardMemoryManager
     using System.Windows.Controls;
     using System.Windows.Navigation;
     using System.ComponentModel;
-    using MahApps.Metro.Controls.Dialogs;
 
     using OnboardMemoryManager.Controllers;
     using OnboardMemoryManager.Helpers;
@@ -18,7 +17,7 @@ namespace OnboardMemoryManager
     /// <summary>
     /// Interaction logic for SettingsPage.xaml
     /// </summary>
-    public partial class SettingsPage : Page
+    public partial class SettingsPage : Page, INotifyPropertyChanged
     {
         /// <summary>
         /// Stays false until Loaded. The locale set in the constructor and the combo's initial
@@ -101,7 +100,7 @@ namespace OnboardMemoryManager
             get
             {
                 // Resources.Version is a format string whose {0} receives the three-part version.
-                return string.Format(Resources.Version, CurrentVersion);
+                return string.Format(Properties.Resources.Version, CurrentVersion);
             }
         }
 

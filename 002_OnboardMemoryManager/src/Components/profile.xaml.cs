@@ -3,13 +3,14 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Markup;
 using System.Windows.Threading;
-using OnboardMemoryManager.Controllers.Lighting;
+using static OnboardMemoryManager.Controllers.Lighting;
 using OnboardMemoryManager.Helpers;
 using OnboardMemoryManager.Models;
 using OnboardMemoryManager.Properties;
@@ -20,7 +21,7 @@ namespace OnboardMemoryManager.Components
 
     /// <summary> Interaction logic for Profile.xaml </summary>
     ///////////////////////////////////////////////////////////////////////////
-    public partial class Profile : UserControl
+    public partial class Profile : UserControl, INotifyPropertyChanged
     {
         /// <summary>
         /// Raised for names such as ProfileModel, LightingOptions and LightingEffect. With no
@@ -109,6 +110,7 @@ namespace OnboardMemoryManager.Components
                     // Raised even when the device's collection is the same one and the setter
                     // returned early.
                     OnPropertyChanged( "LightingOptions" );
+                    OnPropertyChanged( "LightingEffect" );
                 }
 
                 OnPropertyChanged( "ProfileModel" );
@@ -142,6 +144,19 @@ namespace OnboardMemoryManager.Components
 
                 SetValue( LightingOptionsProperty, value );
                 OnPropertyChanged( "LightingEffect" );
+            }
+        }
+        /// <summary>
+        /// The profile's lighting effect as one of LightingOptions; choosing one sets the
+        /// profile's effect.
+        /// </summary>
+        public LightingOption LightingEffect
+        {
+            get => ( ProfileModel is HIDProfile _hidProfile ) ? LightingOptions?.FirstOrDefault( o => ( byte )o.EffectID == ( byte )_hidProfile.LightingEffectID ) : null;
+            set
+            {
+                if ( value != null && ProfileModel is HIDProfile _hidProfile )
+                    _hidProfile.LightingEffectID = value.EffectID;
             }
         }
         #endregion
@@ -341,6 +356,7 @@ namespace OnboardMemoryManager.Components
 
         private void OnGShiftChanged( object sender, RoutedEventArgs e )
         {
+            Assignments_Control.ShowGShift = GShiftToggle.IsChecked == true;
         }
 
         private void OnGshiftEnableClicked( object sender, RoutedEventArgs e )

@@ -66,7 +66,7 @@ namespace OnboardMemoryManager.Models
                 if (value != _enabled)
                 {
                     _enabled = value;
-                    OnPropertyChanged("Enabled");
+                    OnPropertyChanged("IsEnabled");
                 }
             }
         }

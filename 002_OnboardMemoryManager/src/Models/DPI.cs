@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using garlanix.hidppio;
-using garlanix.hidppio.Feature2201;
+using static garlanix.hidppio.Feature2201;
 using OnboardMemoryManager.Helpers;
 
 namespace OnboardMemoryManager.Models

@@ -1,6 +1,6 @@
 using Calbelia.ComponentModel;
 using OnboardMemoryManager.Controllers.Battery;
-using OnboardMemoryManager.Controllers.Lighting;
+using static OnboardMemoryManager.Controllers.Lighting;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;

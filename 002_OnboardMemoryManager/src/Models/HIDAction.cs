@@ -1,4 +1,4 @@
-using garlanix.hidppio.Feature8100;
+using static garlanix.hidppio.Feature8100;
 using System;
 using System.Windows.Media;
 using OnboardMemoryManager.Helpers;

@@ -1,4 +1,4 @@
-using garlanix.hidppio.Feature8100;
+using static garlanix.hidppio.Feature8100;
 using OnboardMemoryManager.Helpers;
 using System.Linq;
 using Action = OnboardMemoryManager.Models.Action;

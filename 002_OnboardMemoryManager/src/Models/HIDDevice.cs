@@ -17,6 +17,14 @@ namespace OnboardMemoryManager.Models
         public event Action<HIDDevice, bool> ConnectionChanged;
 
         /// <summary>
+        /// Product ids in model_id form (the first product id in the top 16 bits), as ProductID
+        /// holds them; Lighting skips the lighting query for these.
+        /// </summary>
+        public const long Gen9Receiver = unchecked((long)0xC539000000000000);
+        public const long G900Chaos = unchecked((long)0xC081000000000000);
+        public const long G900wApp = unchecked((long)0xC091000000000000);
+
+        /// <summary>
         /// Cancelling the passed-in source also cancels this linked one, while cancelling this one
         /// leaves the origin untouched.
         /// </summary>

@@ -1,7 +1,6 @@
 using Calbelia.ComponentModel;
 using garlanix.hidppio;
 using static garlanix.hidppio.Feature8100;
-using MahApps.Metro.Controls.Dialogs;
 using OnboardMemoryManager.Controllers;
 using OnboardMemoryManager.Helpers;
 using OnboardMemoryManager.Models.DeviceController;
@@ -31,7 +30,7 @@ namespace OnboardMemoryManager.Models
         private readonly HidppDevice hidppDevice;
         protected Battery _batteryController;
         protected Lighting _lightingController;
-        private ProfileDirectory _profileDirectory;
+        private Controllers.ProfileDirectory _profileDirectory;
         private OnboardProfilesInfo _onboard_profiles_info;
         private readonly TimeSpan HostModePollDelay = new TimeSpan(0, 0, 0, 3);
 
@@ -59,7 +58,7 @@ namespace OnboardMemoryManager.Models
                 return;
             }
 
-            _profileDirectory = new ProfileDirectory(this);
+            _profileDirectory = new Controllers.ProfileDirectory(this);
             // Fallback reads from sector + 256 are only attempted when the device reports a
             // nonzero profile_count_oob.
             _has_oob_profiles = onboard_profiles_info.profile_count_oob > 0;

@@ -655,6 +655,15 @@ namespace OnboardMemoryManager.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Profile {0}.
+        /// </summary>
+        public static string Profile_Format {
+            get {
+                return ResourceManager.GetString("Profile_Format", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Receiver.
         /// </summary>
         public static string Receiver {
