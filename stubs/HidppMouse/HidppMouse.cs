@@ -71,7 +71,6 @@ namespace StandIn
         }
 
         private static readonly HidppError InvalidArgument = new HidppError(2);
-        private static readonly HidppError OutOfRange = new HidppError(3);
         private static readonly HidppError InvalidFunction = new HidppError(7);
 
         public override void Write(byte[] buffer, int offset, int count)

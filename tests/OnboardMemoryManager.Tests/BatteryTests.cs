@@ -23,13 +23,10 @@ namespace OnboardMemoryManager.Tests
         }
 
         [Fact]
-        public async Task Capabilities_and_status_are_read()
+        public async Task Status_is_read()
         {
             using var mouse = new HidppMouse();
             var battery = (await Mouse.Open(mouse)).GetFeature<Feature1004>();
-
-            var capabilities = await battery.GetCapabilities();
-            Assert.Equal((0x0F, true, true), (capabilities.supported_levels, capabilities.rechargeable_cap, capabilities.state_of_charge_cap));
 
             var status = await battery.GetBatteryStatus();
             Assert.Equal((80, (int)Feature1004.BATTERY_LEVEL.GOOD, Feature1004.CHARGING_STATUS.DISCHARING), (status.state_of_charge, status.battery_level, status.charging_status));

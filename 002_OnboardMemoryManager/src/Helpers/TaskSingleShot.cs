@@ -20,11 +20,6 @@ namespace OnboardMemoryManager.Helpers
 
         public TaskSingleShot(Func<Task<T>> factory, T currentValue)
         {
-            if (factory == null)
-            {
-                throw new ArgumentNullException(nameof(factory));
-            }
-
             if (IsKnown(currentValue))
             {
                 _task = Task.FromResult(currentValue);

@@ -33,20 +33,6 @@ namespace garlanix.hidppio
         }
 
         /// <summary>
-        /// Reads which levels the device reports and whether it is rechargeable and reports its
-        /// state of charge (function 0).
-        /// </summary>
-        public async System.Threading.Tasks.Task<Capabilities> GetCapabilities()
-        {
-            var reply = await Request(0);
-            var capabilities = new Capabilities();
-            capabilities.supported_levels = reply[0];
-            capabilities.rechargeable_cap = (reply[1] & 0x01) != 0;
-            capabilities.state_of_charge_cap = (reply[1] & 0x02) != 0;
-            return capabilities;
-        }
-
-        /// <summary>
         /// Reads the battery status (function 1).
         /// </summary>
         public async System.Threading.Tasks.Task<BatteryStatus> GetBatteryStatus()

@@ -106,12 +106,7 @@ namespace garlanix.hidppio
 
         public async Task WriteProfileDirectory(List<OnboardProfileDirectoryEntry> entries)
         {
-            int size = await SectorSize().ConfigureAwait(false);
-            if ((entries.Count + 1) * 4 > size - 2)
-            {
-                throw new ArgumentException("Too many directory entries for one sector", nameof(entries));
-            }
-            var bytes = Blank(size);
+            var bytes = Blank(await SectorSize().ConfigureAwait(false));
             for (int i = 0; i < entries.Count; i++)
             {
                 bytes[i * 4] = (byte)(entries[i].sector >> 8);
