@@ -55,7 +55,6 @@ namespace OnboardMemoryManager.Components
             if (Mouse != null)
             {
                 Mouse.OnProfileModifiedStateChanged += onProfileModifiedStateChanged;
-                ProfileList.SelectedItem = Mouse.ActiveProfile ?? Mouse.Profiles.FirstOrDefault();
             }
             showDeviceState();
         }

@@ -56,13 +56,13 @@ namespace OnboardMemoryManager.Controllers
                     return;
                 }
 
-                foreach (var gone in _dispatcher.Invoke(() => this.OfType<HIDDevice>().Where(d => !present.Contains(d.HidppDeviceHandle)).ToList()))
+                var known = _dispatcher.Invoke(() => this.OfType<HIDDevice>().ToList());
+                foreach (var gone in known.Where(d => !present.Contains(d.HidppDeviceHandle)))
                 {
                     remove(gone);
                 }
 
-                var known = _dispatcher.Invoke(() => this.OfType<HIDDevice>().Select(d => d.HidppDeviceHandle).ToList());
-                foreach (var hidppDevice in present.Where(d => !known.Contains(d)))
+                foreach (var hidppDevice in present.Where(d => !known.Any(k => k.HidppDeviceHandle == d)))
                 {
                     HIDDevice device;
                     switch (hidppDevice.DeviceType)
