@@ -1,4 +1,4 @@
-// The unified-battery part (0x1004) of the stand-in mouse: its capabilities and status, and the level moving.
+// The unified-battery part (0x1004) of the stand-in mouse: its status, and the level moving.
 namespace StandIn
 {
     public partial class HidppMouse
@@ -40,9 +40,6 @@ namespace StandIn
         {
             switch (function)
             {
-                case 0:
-                    // Levels critical, low, good and full; rechargeable (1) and state of charge (2).
-                    return new byte[] { 0x0F, 0x03 };
                 case 1:
                     return BatteryStatus();
                 default:

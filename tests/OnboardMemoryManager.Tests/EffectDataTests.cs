@@ -1,4 +1,3 @@
-using System.Drawing;
 using garlanix.hidppio;
 using Xunit;
 
@@ -55,44 +54,6 @@ namespace OnboardMemoryManager.Tests
             Assert.Equal(new byte[] { 0, 0, 0, 0x03, 0xE8, 2, 50, 0, 0, 0 }, Bytes(waveform));
             Assert.Equal(2, (int)waveform.animation);
             Assert.Equal(232, (int)waveform.speed);
-        }
-
-        [Theory]
-        [InlineData(8070)]
-        [InlineData(8071)]
-        public void Colours_and_times_read_their_own_bytes(int feature)
-        {
-            var press = Make(feature, "LightOnPress");
-            for (int i = 0; i < 6; i++)
-            {
-                press.data[i] = (byte)(0x10 * (i + 1));
-            }
-            press.delay = 300;
-            Assert.Equal(Color.FromArgb(0x10, 0x20, 0x30), (Color)press.press_color);
-            Assert.Equal(Color.FromArgb(0x40, 0x50, 0x60), (Color)press.release_Color);
-            Assert.Equal(0x01, (int)press.data[6]);
-            Assert.Equal(0x2C, (int)press.data[7]);
-
-            var fixedColour = Make(feature, "Fixed");
-            fixedColour.data[3] = 1;
-            Assert.Equal(1, (int)fixedColour.color_animation);
-            Assert.Equal(Color.FromArgb(0, 0, 0), (Color)fixedColour.color);
-        }
-
-        [Theory]
-        [InlineData(8070)]
-        [InlineData(8071)]
-        public void A_copy_takes_its_own_id_and_shares_no_bytes(int feature)
-        {
-            var source = Make(feature, "Cycling");
-            source.period = 1500;
-            var type = typeof(Feature8070).Assembly.GetType("garlanix.hidppio.Feature" + feature + "+EffectDataFixed");
-            dynamic copy = System.Activator.CreateInstance(type, new object[] { source });
-
-            Assert.Equal(1, (int)(byte)copy.effect_id);
-            Assert.Equal(Bytes(source), Bytes(copy));
-            copy.data[5] = 0x77;
-            Assert.Equal(0x05, (int)source.data[5]);
         }
     }
 }

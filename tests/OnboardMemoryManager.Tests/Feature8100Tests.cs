@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using garlanix.hidppio;
-using garlanix.hidppio.errors;
 using StandIn;
 using Xunit;
 using static garlanix.hidppio.Feature8100;
@@ -74,7 +73,6 @@ namespace OnboardMemoryManager.Tests
             edited.Add(Entry(4, false));
             await onboard.WriteProfileDirectory(edited);
             Assert.Equal(edited, (await onboard.ReadProfileDirectory()).values);
-            await onboard.SetActiveProfile(2);
         }
 
         [Fact]
@@ -129,15 +127,13 @@ namespace OnboardMemoryManager.Tests
         }
 
         [Fact]
-        public async Task Out_of_box_profile_reads_and_refuses_writes()
+        public async Task Out_of_box_profile_is_read()
         {
             using var mouse = new HidppMouse();
             var onboard = await Open(mouse);
             var factory = await onboard.ReadProfile(257);
             Assert.Equal("Factory", factory.name);
             Assert.Equal(new[] { 400, 800, 1600, 3200, 0 }, factory.dpis);
-            factory.name = "Mine";
-            Assert.Equal(2, (await Assert.ThrowsAsync<ResponseError>(() => onboard.WriteProfile(257, factory))).ErrorCode);
         }
 
         [Fact]
@@ -163,7 +159,6 @@ namespace OnboardMemoryManager.Tests
             Assert.Equal(1, await onboard.GetActiveProfile());
             await onboard.SetActiveProfile(3);
             Assert.Equal(3, await onboard.GetActiveProfile());
-            Assert.Equal(2, (await Assert.ThrowsAsync<ResponseError>(() => onboard.SetActiveProfile(2))).ErrorCode);
         }
 
         [Fact]

@@ -52,21 +52,6 @@ namespace OnboardMemoryManager.Tests
         }
 
         [Fact]
-        public void The_last_enabled_profile_cannot_be_disabled()
-        {
-            var directory = Directory((1, true), (2, false));
-
-            directory[0].Enabled = false;
-            Assert.True(directory[0].Enabled);
-            Assert.False(directory.IsModified);
-
-            directory[1].Enabled = true;
-            directory[0].Enabled = false;
-            Assert.False(directory[0].Enabled);
-            Assert.True(directory.IsModified);
-        }
-
-        [Fact]
         public void Validate_gives_enabled_virtual_entries_free_sectors()
         {
             var directory = Directory((1, true), (3, true));

@@ -1,6 +1,5 @@
 using OnboardMemoryManager.Models;
 using System;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -28,10 +27,6 @@ namespace OnboardMemoryManager.Components
             if (profile == null)
             {
                 return "";
-            }
-            if (profile.DPIs.All(dpi => dpi.Value == 0))
-            {
-                return Properties.Resources.DPI_Empty;
             }
             foreach (var dpi in profile.DPIs)
             {

@@ -134,15 +134,12 @@ namespace OnboardMemoryManager.Models
         /// </summary>
         public bool Virtual { get; set; }
 
-        /// <summary>
-        /// The mouse needs one enabled profile, so disabling the last enabled entry is refused.
-        /// </summary>
         public bool Enabled
         {
             get => _enabled;
             set
             {
-                if (value == _enabled || (!value && Directory.Count(e => e.Enabled) == 1))
+                if (value == _enabled)
                 {
                     return;
                 }

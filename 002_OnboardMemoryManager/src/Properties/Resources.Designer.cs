@@ -475,15 +475,6 @@ namespace OnboardMemoryManager.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A profile needs at least one DPI step..
-        /// </summary>
-        public static string DPI_Empty {
-            get {
-                return ResourceManager.GetString("DPI_Empty", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to DPI.
         /// </summary>
         public static string DPI_Header {

@@ -46,8 +46,7 @@ namespace garlanix.hidppio
                 int next = i + 3 < reply.Length ? (reply[i + 2] << 8) | reply[i + 3] : 0;
                 if (value >= 0xE000)
                 {
-                    // A step needs a value on each side; one without them is skipped. A step of 0
-                    // is read as 1, since callers divide by it.
+                    // A step needs a value on each side; one without them is skipped.
                     if (ranges.Count > 0 && next != 0 && next < 0xE000)
                     {
                         var before = ranges[ranges.Count - 1];
@@ -55,7 +54,7 @@ namespace garlanix.hidppio
                         {
                             ranges.RemoveAt(ranges.Count - 1);
                         }
-                        ranges.Add(new DPIRange(before.end, System.Math.Max(1, value - 0xE000), next));
+                        ranges.Add(new DPIRange(before.end, value - 0xE000, next));
                         i += 2;
                     }
                     continue;
