@@ -56,7 +56,7 @@ namespace OnboardMemoryManager
             AddHandler(OnInterfaceShouldLockEvent, new RoutedEventHandler(onInterfaceShouldLock));
             AddHandler(OnInterfaceShouldUnlockEvent, new RoutedEventHandler(onInterfaceShouldUnlock));
 
-            Navigation_Frame.Navigate(new MainPage());
+            Navigation_Frame.Navigate(new Uri("mainpage.xaml", UriKind.Relative));
         }
         
         private void onInterfaceShouldLock(object sender, RoutedEventArgs e)

@@ -104,6 +104,7 @@ namespace OnboardMemoryManager.Tests
             first.dpis[3] = 2400;
             first.name = "Edited";
             first.buttons[7] = Function(FUNCTION_OPCODES.SELECT_PREVIOUS_DPI);
+            first.buttons[2] = new OnboardMacro { button_behavior = BUTTON_BEHAVIOR.DISABLED };
             third.gshift_buttons[0] = Remap(REMAPPING_OPCODES.MAPPED_TO_STANDARD_KEY, key: 0x05, modifier: 0x02);
             third.effects[1] = new Feature8070.EffectDataFixed();
             third.effects[1].data[1] = 0x80;
@@ -111,6 +112,7 @@ namespace OnboardMemoryManager.Tests
             await Task.WhenAll(onboard.WriteProfile(1, first), onboard.WriteProfile(3, third));
 
             AssertSameProfile(first, await onboard.ReadProfile(1));
+            Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF }, mouse.ReadSector(1).Skip(32 + 2 * 4).Take(4));
             AssertSameProfile(third, await onboard.ReadProfile(3));
         }
 

@@ -85,6 +85,11 @@ namespace OnboardMemoryManager.Components
         {
             if (sender == SelectedDevice)
             {
+                // The DPI that the mouse reports is marked in its active profile.
+                if (e.PropertyName == "CurrentDPI" && Mouse?.ActiveProfile is HIDProfile active)
+                {
+                    active.SetKnownDPI(Mouse.CurrentDPI);
+                }
                 showDeviceState();
             }
         }
@@ -142,23 +147,29 @@ namespace OnboardMemoryManager.Components
 
         /// <summary>
         /// Writes the modified profiles, and the enabled virtual ones to the sectors the directory
-        /// gives them, then the directory; nothing is written while the shown profile is invalid.
+        /// gives them, then the directory; nothing is written while the shown profile or one about
+        /// to be written is invalid.
         /// </summary>
         private async void OnSaveClick(object sender, RoutedEventArgs e)
         {
+            var profiles = Mouse.Profiles.OfType<HIDProfile>().ToList();
+            var toWrite = profiles.Where(p => p.IsModified || (p.OnboardProfileDirectoryEntry.Virtual && p.Enabled)).ToList();
             var message = ProfileView.LocalStateValid();
+            if (message == "")
+            {
+                message = toWrite.Select(DPIControl.Validate).FirstOrDefault(m => m != "") ?? "";
+            }
             if (message != "")
             {
                 MessageBox.Show(message, Properties.Resources.Save, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
-            var profiles = Mouse.Profiles.OfType<HIDProfile>().ToList();
             var directory = profiles.FirstOrDefault()?.OnboardProfileDirectoryEntry.Directory;
             try
             {
                 directory?.Validate();
-                foreach (var profile in profiles.Where(p => p.IsModified || (p.OnboardProfileDirectoryEntry.Virtual && p.Enabled)))
+                foreach (var profile in toWrite)
                 {
                     await profile.Save();
                 }

@@ -18,12 +18,16 @@ namespace OnboardMemoryManager.Components
         }
 
         /// <summary>
-        /// The first problem with the steps, as text, or "" when they are all valid. An invalid
-        /// value is named with the nearest valid one.
+        /// The first problem with the shown profile's steps, as text, or "" when they are all
+        /// valid. An invalid value is named with the nearest valid one.
         /// </summary>
         public string Validate()
         {
-            var profile = DataContext as HIDProfile;
+            return Validate(DataContext as HIDProfile);
+        }
+
+        public static string Validate(HIDProfile profile)
+        {
             if (profile == null)
             {
                 return "";

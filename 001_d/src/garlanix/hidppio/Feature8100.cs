@@ -573,7 +573,7 @@ namespace garlanix.hidppio
                         }
                         break;
                     case BUTTON_BEHAVIOR.DISABLED:
-                        b1 = b2 = b3 = 0xFF;
+                        b0 = b1 = b2 = b3 = 0xFF;
                         break;
                 }
                 bytes[at] = (byte)b0;
