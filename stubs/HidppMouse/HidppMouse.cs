@@ -1,5 +1,5 @@
-// Stand-in for the device: a System.IO.Stream that plays a corded HID++ 2.0 mouse. Write takes a
-// request report, Read returns the replies and notifications, answered from the mouse's own state
+// Stand-in for the device: a System.IO.Stream that plays a HID++ 2.0 mouse, corded or behind a
+// receiver (HidppMouse.Receiver.cs). Write takes a request report, Read returns the replies and notifications, answered from the mouse's own state
 // (its features, onboard memory, DPI, battery, lighting). Calls on it stand for the user pressing
 // a button or the battery level moving. It uses no class of the library.
 using System;
@@ -28,10 +28,16 @@ namespace StandIn
 
         /// <summary>
         /// A mouse with the lighting feature <paramref name="lightingFeatureId"/> (0x8070 or
-        /// 0x8071), marked hidden from software when <paramref name="lightingHidden"/> is set.
+        /// 0x8071), marked hidden from software when <paramref name="lightingHidden"/> is set;
+        /// paired at index 1 behind a receiver when <paramref name="pairedToReceiver"/> is set.
         /// </summary>
-        public HidppMouse(int lightingFeatureId = 0x8071, bool lightingHidden = false)
+        public HidppMouse(int lightingFeatureId = 0x8071, bool lightingHidden = false, bool pairedToReceiver = false)
         {
+            if (pairedToReceiver)
+            {
+                deviceIndex = 1;
+                ShortReports = new ShortReportStream();
+            }
             AddFeature(0x0000, 0, Root);
             AddFeature(0x0001, 0, FeatureSet);
             AddFeature(0x0003, 0, DeviceInformation);
@@ -75,9 +81,15 @@ namespace StandIn
 
         public override void Write(byte[] buffer, int offset, int count)
         {
-            // A corded mouse answers long reports at its own index 0xFF and nothing else.
-            if (count < 20 || buffer[offset] != 0x11 || buffer[offset + 1] != 0xFF)
+            // The mouse answers long reports at its own index; behind a receiver, the receiver
+            // answers the others.
+            if (count < 20 || buffer[offset] != 0x11)
             {
+                return;
+            }
+            if (buffer[offset + 1] != deviceIndex)
+            {
+                AnswerAsReceiver(buffer[offset + 1], buffer[offset + 2], buffer[offset + 3]);
                 return;
             }
             int index = buffer[offset + 2];
@@ -87,7 +99,7 @@ namespace StandIn
 
             var reply = new byte[20];
             reply[0] = 0x11;
-            reply[1] = 0xFF;
+            reply[1] = deviceIndex;
             try
             {
                 if (index >= featureIds.Count)
@@ -121,7 +133,7 @@ namespace StandIn
         {
             var report = new byte[20];
             report[0] = 0x11;
-            report[1] = 0xFF;
+            report[1] = deviceIndex;
             report[2] = (byte)featureIds.IndexOf(featureId);
             report[3] = (byte)(eventId << 4);
             Array.Copy(payload, 0, report, 4, Math.Min(payload.Length, 16));
@@ -130,8 +142,13 @@ namespace StandIn
 
         public override int Read(byte[] buffer, int offset, int count)
         {
+            return Take(outgoing, buffer, offset, count);
+        }
+
+        private static int Take(BlockingCollection<byte[]> reports, byte[] buffer, int offset, int count)
+        {
             byte[] report;
-            if (!outgoing.TryTake(out report, System.Threading.Timeout.Infinite))
+            if (!reports.TryTake(out report, System.Threading.Timeout.Infinite))
             {
                 return 0;
             }
@@ -146,6 +163,7 @@ namespace StandIn
         protected override void Dispose(bool disposing)
         {
             outgoing.CompleteAdding();
+            ShortReports?.Dispose();
             base.Dispose(disposing);
         }
 

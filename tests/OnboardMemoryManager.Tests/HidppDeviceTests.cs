@@ -40,6 +40,21 @@ namespace OnboardMemoryManager.Tests
         }
 
         [Fact]
+        public async Task A_receiver_and_the_mouse_paired_to_it_open_over_two_streams()
+        {
+            var mouse = new HidppMouse(pairedToReceiver: true);
+            var devices = await HidppDevice.Open(mouse, "receiver", 0xC5AA, mouse.ShortReports);
+
+            Assert.Equal(2, devices.Count);
+            Assert.Equal((HidppDeviceType.RECEIVER, new Version(1, 0)), (devices[0].DeviceType, await devices[0].ProtocolVersion));
+            var paired = devices[1];
+            Assert.Equal((HidppDeviceIndex)1, paired.Index);
+            Assert.Equal(HidppDeviceType.MOUSE, paired.DeviceType);
+            Assert.Equal(HidppMouse.Name, await paired.GetFeature<Feature0005>().GetDeviceName());
+            Assert.Equal("Everyday", (await paired.GetFeature<Feature8100>().ReadProfile(1)).name);
+        }
+
+        [Fact]
         public async Task A_stream_that_ends_disconnects_the_device()
         {
             var mouse = new HidppMouse();

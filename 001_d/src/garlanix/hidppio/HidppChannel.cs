@@ -7,22 +7,30 @@ namespace garlanix.hidppio
 {
     /// <summary>
     /// One HID++ interface: the stream of reports and the devices that answer on it (a corded
-    /// device, or a receiver and the devices paired to it). One reader thread hands each report to
-    /// the device whose index it carries. When the stream ends or fails, every device on it is
-    /// disconnected.
+    /// device, or a receiver and the devices paired to it). Where the interface's short reports
+    /// come on a stream of their own, that one is read too. A reader thread a stream hands each
+    /// report to the device whose index it carries. When a stream ends or fails, every device on
+    /// it is disconnected.
     /// </summary>
     internal sealed class HidppChannel
     {
         private readonly Stream stream;
+        private readonly Stream shortReports;
         private readonly object writeLock = new object();
         private readonly Dictionary<int, HidppDevice> devices = new Dictionary<int, HidppDevice>();
         private bool closed;
 
-        public HidppChannel(Stream stream)
+        public HidppChannel(Stream stream, Stream shortReports)
         {
             this.stream = stream;
-            var reader = new Thread(ReadLoop) { IsBackground = true, Name = "HID++ reader" };
-            reader.Start();
+            this.shortReports = shortReports;
+            foreach (var input in new[] { stream, shortReports })
+            {
+                if (input != null)
+                {
+                    new Thread(() => ReadLoop(input)) { IsBackground = true, Name = "HID++ reader" }.Start();
+                }
+            }
         }
 
         public void Add(HidppDevice device)
@@ -49,13 +57,13 @@ namespace garlanix.hidppio
             }
         }
 
-        private void ReadLoop()
+        private void ReadLoop(Stream input)
         {
             var buffer = new byte[64];
             try
             {
                 int count;
-                while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                while ((count = input.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     // Short reports (7 bytes) are the shortest HID++ reports; anything less is not
                     // one.
@@ -82,7 +90,7 @@ namespace garlanix.hidppio
         }
 
         /// <summary>
-        /// Closes the stream and disconnects every device on it. Closing twice does nothing.
+        /// Closes the streams and disconnects every device on them. Closing twice does nothing.
         /// </summary>
         public void Close()
         {
@@ -96,12 +104,15 @@ namespace garlanix.hidppio
                 closed = true;
                 all = new List<HidppDevice>(devices.Values);
             }
-            try
+            foreach (var input in new[] { stream, shortReports })
             {
-                stream.Dispose();
-            }
-            catch (Exception)
-            {
+                try
+                {
+                    input?.Dispose();
+                }
+                catch (Exception)
+                {
+                }
             }
             foreach (var device in all)
             {

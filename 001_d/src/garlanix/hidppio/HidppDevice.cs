@@ -66,11 +66,13 @@ namespace garlanix.hidppio
 
         /// <summary>
         /// Opens the HID++ devices on one interface: the device at index 0xFF and, when that is a
-        /// HID++ 1.0 receiver, each paired device that answers at 1..6.
+        /// HID++ 1.0 receiver, each paired device that answers at 1..6. Requests go out on
+        /// <paramref name="stream"/>; <paramref name="shortReports"/>, when the interface has one,
+        /// is where its short reports come in.
         /// </summary>
-        public static async Task<List<HidppDevice>> Open(Stream stream, string id, int productId)
+        public static async Task<List<HidppDevice>> Open(Stream stream, string id, int productId, Stream shortReports = null)
         {
-            var channel = new HidppChannel(stream);
+            var channel = new HidppChannel(stream, shortReports);
             var opened = new List<HidppDevice>();
             try
             {

@@ -9,8 +9,8 @@ namespace garlanix.hidppio
 {
     /// <summary>
     /// Finds the HID++ devices connected to this computer: the vendor-defined HID++ interfaces
-    /// (those with a 20-byte output report), each opened once and kept open while it stays in the
-    /// system's device list.
+    /// (those with a 20-byte output report, with their short-report collection where it is apart),
+    /// each opened once and kept open while it stays in the system's device list.
     /// </summary>
     public static class HidppDeviceList
     {
@@ -58,7 +58,13 @@ namespace garlanix.hidppio
                                 continue;
                             }
                             stream.ReadTimeout = Timeout.Infinite;
-                            onInterface = await HidppDevice.Open(stream, hid.DevicePath, hid.ProductID).ConfigureAwait(false);
+                            HidStream shortStream = null;
+                            var shortHid = ShortReportCollection(hid);
+                            if (shortHid != null && shortHid.TryOpen(out shortStream))
+                            {
+                                shortStream.ReadTimeout = Timeout.Infinite;
+                            }
+                            onInterface = await HidppDevice.Open(stream, hid.DevicePath, hid.ProductID, shortStream).ConfigureAwait(false);
                             opened[hid.DevicePath] = onInterface;
                         }
                         devices.AddRange(onInterface.Where(d => d.IsConnected));
@@ -80,6 +86,23 @@ namespace garlanix.hidppio
             {
                 listLock.Release();
             }
+        }
+
+        /// <summary>
+        /// Where the system lists an interface's collections apart (Windows), its short reports
+        /// come on the collection with a 7-byte output report whose path matches up to its "&amp;col"
+        /// part. Null where there is none.
+        /// </summary>
+        private static HidDevice ShortReportCollection(HidDevice hid)
+        {
+            int col = hid.DevicePath.IndexOf("&col", StringComparison.OrdinalIgnoreCase);
+            if (col < 0)
+            {
+                return null;
+            }
+            var prefix = hid.DevicePath.Substring(0, col + 4);
+            return DeviceList.Local.GetHidDevices(hid.VendorID, hid.ProductID)
+                .FirstOrDefault(d => d.DevicePath.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) && d.GetMaxOutputReportLength() == 7);
         }
     }
 }
