@@ -8,9 +8,9 @@ namespace garlanix.hidppio
     /// <summary>
     /// One HID++ interface: the stream of reports and the devices that answer on it (a corded
     /// device, or a receiver and the devices paired to it). Where the interface's short reports
-    /// come on a stream of their own, that one is read too. A reader thread a stream hands each
+    /// come on a stream of their own, that one is read too. Each stream's reader thread hands each
     /// report to the device whose index it carries. When a stream ends or fails, every device on
-    /// it is disconnected.
+    /// the interface is disconnected.
     /// </summary>
     internal sealed class HidppChannel
     {
