@@ -3,19 +3,16 @@
 // (its features, onboard memory, DPI, battery, lighting). Calls on it stand for the user pressing
 // a button or the battery level moving. It uses no class of the library.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 
 namespace StandIn
 {
-    public partial class HidppMouse : Stream
+    public partial class HidppMouse : ReportStream
     {
         public const int ModelId = 0xC0AA;
         public const string Name = "HID++ Stand-in Gaming Mouse";
 
-        private readonly BlockingCollection<byte[]> outgoing = new BlockingCollection<byte[]>();
         private readonly List<int> featureIds = new List<int>();
         private readonly List<byte> featureTypes = new List<byte>();
         private readonly Dictionary<int, Func<int, byte[], byte[]>> handlers = new Dictionary<int, Func<int, byte[], byte[]>>();
@@ -140,29 +137,11 @@ namespace StandIn
             outgoing.Add(report);
         }
 
-        public override int Read(byte[] buffer, int offset, int count)
-        {
-            return Take(outgoing, buffer, offset, count);
-        }
-
-        private static int Take(BlockingCollection<byte[]> reports, byte[] buffer, int offset, int count)
-        {
-            byte[] report;
-            if (!reports.TryTake(out report, System.Threading.Timeout.Infinite))
-            {
-                return 0;
-            }
-            int length = Math.Min(report.Length, count);
-            Array.Copy(report, 0, buffer, offset, length);
-            return length;
-        }
-
         /// <summary>
-        /// Unplugging: Read returns 0 once the reports already sent are read.
+        /// Unplugging ends the receiver's short-report stream too.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            outgoing.CompleteAdding();
             ShortReports?.Dispose();
             base.Dispose(disposing);
         }
@@ -230,13 +209,6 @@ namespace StandIn
             }
         }
 
-        public override bool CanRead => true;
-        public override bool CanSeek => false;
         public override bool CanWrite => true;
-        public override long Length => throw new NotSupportedException();
-        public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-        public override void Flush() { }
-        public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
-        public override void SetLength(long value) => throw new NotSupportedException();
     }
 }
