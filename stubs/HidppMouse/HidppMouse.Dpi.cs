@@ -1,4 +1,5 @@
-// The adjustable-DPI part (0x2201) of the stand-in mouse: one sensor, its DPI list, the current and the default DPI.
+// The adjustable-DPI part (0x2201) of the stand-in mouse: one sensor, its DPI list, the current and
+// the default DPI.
 using System.Linq;
 
 namespace StandIn

@@ -1,4 +1,5 @@
-// The lighting part (0x8070 colour LED effects or 0x8071 RGB effects) of the stand-in mouse: two zones or clusters, primary and logo.
+// The lighting part (0x8070 colour LED effects or 0x8071 RGB effects) of the stand-in mouse: two
+// zones or clusters, primary and logo.
 using System;
 
 namespace StandIn

@@ -1,7 +1,8 @@
 // Stand-in for the device: a System.IO.Stream that plays a HID++ 2.0 mouse, corded or behind a
-// receiver (HidppMouse.Receiver.cs). Write takes a request report, Read returns the replies and notifications, answered from the mouse's own state
-// (its features, onboard memory, DPI, battery, lighting). Calls on it stand for the user pressing
-// a button or the battery level moving. It uses no class of the library.
+// receiver (HidppMouse.Receiver.cs). Write takes a request report, Read returns the replies and
+// notifications, answered from the mouse's own state (its features, onboard memory, DPI, battery,
+// lighting). Calls on it stand for the user pressing a button or the battery level moving.
+// It uses no class of the library.
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,5 +1,5 @@
-// Stand-in for the MahApps.Metro UI package, which no registry here serves: the one window type the
-// program derives from, and the XAML namespace it is declared in. It adds nothing to Window.
+// Stand-in for the MahApps.Metro UI package: the one window type the program derives from,
+// MetroWindow, a plain Window that adds nothing to it, and the XAML namespace it is declared in.
 using System.Windows;
 using System.Windows.Markup;
 

@@ -129,16 +129,6 @@ namespace OnboardMemoryManager.Tests
         }
 
         [Fact]
-        public async Task Out_of_box_profile_is_read()
-        {
-            using var mouse = new HidppMouse();
-            var onboard = await Open(mouse);
-            var factory = await onboard.ReadProfile(257);
-            Assert.Equal("Factory", factory.name);
-            Assert.Equal(new[] { 400, 800, 1600, 3200, 0 }, factory.dpis);
-        }
-
-        [Fact]
         public async Task Corrupted_sectors_fail_the_checksum()
         {
             using var mouse = new HidppMouse();

@@ -85,8 +85,9 @@ namespace OnboardMemoryManager.Components
         {
             if (sender == SelectedDevice)
             {
-                // The DPI that the mouse reports is marked in its active profile.
-                if (e.PropertyName == "CurrentDPI" && Mouse?.ActiveProfile is HIDProfile active)
+                // The DPI that the mouse reports is marked in its active profile, also when a profile
+                // switch keeps the same value.
+                if ((e.PropertyName == "CurrentDPI" || e.PropertyName == "ActiveProfile") && Mouse?.ActiveProfile is HIDProfile active)
                 {
                     active.SetKnownDPI(Mouse.CurrentDPI);
                 }
@@ -146,14 +147,14 @@ namespace OnboardMemoryManager.Components
         }
 
         /// <summary>
-        /// Writes the modified profiles, and the enabled virtual ones to the sectors the directory
-        /// gives them, then the directory; nothing is written while the shown profile or one about
-        /// to be written is invalid.
+        /// Writes the modified stored profiles, and the enabled virtual ones to the sectors the
+        /// directory gives them, then the directory; nothing is written while the shown profile or
+        /// one about to be written is invalid.
         /// </summary>
         private async void OnSaveClick(object sender, RoutedEventArgs e)
         {
             var profiles = Mouse.Profiles.OfType<HIDProfile>().ToList();
-            var toWrite = profiles.Where(p => p.IsModified || (p.OnboardProfileDirectoryEntry.Virtual && p.Enabled)).ToList();
+            var toWrite = profiles.Where(p => p.OnboardProfileDirectoryEntry.Virtual ? p.Enabled : p.IsModified).ToList();
             var message = ProfileView.LocalStateValid();
             if (message == "")
             {
@@ -177,6 +178,8 @@ namespace OnboardMemoryManager.Components
                 {
                     await directory.Controller.Write();
                 }
+                // Writing may enable the first entry, so each toggle shows what was written.
+                profiles.ForEach(profile => profile.OnPropertyChanged("Enabled"));
             }
             catch (Exception ex)
             {
