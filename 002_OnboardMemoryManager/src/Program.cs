@@ -82,6 +82,8 @@ namespace OnboardMemoryManager
 
                         if (Directory.Exists(dirPath))
                         {
+                            // The mutex is closed first, so the clean process can create it.
+                            mutex.Dispose();
                             Process.Start(Assembly.GetExecutingAssembly().Location, "clean");
                         }
                     }

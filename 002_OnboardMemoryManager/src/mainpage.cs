@@ -81,6 +81,8 @@ namespace OnboardMemoryManager
             this.InitializeComponent();
             
             this.Loaded += this.OnPageLoaded;
+            // Loaded adds the handler again when the page comes back.
+            this.Unloaded += (sender, e) => (System.Windows.Application.Current as App).DevicesControllerInstance.CollectionChanged -= OnDeviceListChanged;
 
             this.AddHandler(MainWindow.OnInterfaceShouldLockEvent, new RoutedEventHandler(this.onInterfaceShouldLock));
             this.AddHandler(MainWindow.OnInterfaceShouldUnlockEvent, new RoutedEventHandler(this.onInterfaceShouldUnlock));
@@ -127,12 +129,15 @@ namespace OnboardMemoryManager
                 }
             }
             // This runs on a thread-pool thread. That is why selectPreferredDevice writes the
-            // selection through Dispatcher.Invoke rather than directly.
+            // selection through Dispatcher.Invoke rather than directly. A restored selection is kept.
             Task.Factory.StartNew(async () =>
             {
                 await Task.Delay(1000);
                 this._shouldRespondToDeviceArrival = true;
-                selectPreferredDevice();
+                if (lastDevice == null)
+                {
+                    selectPreferredDevice();
+                }
             });
 
             setPanelVisibility();

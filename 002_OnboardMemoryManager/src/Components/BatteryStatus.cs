@@ -30,6 +30,8 @@ namespace OnboardMemoryManager.Components
         public BatteryStatus()
         {
             Loaded += onLoaded;
+            // onLoaded's render starts the timer again when the control comes back.
+            Unloaded += (sender, e) => _animationCycleTimer.Stop();
 
             // Created on the application dispatcher, so ticks and their render calls run on the UI
             // thread.
@@ -67,6 +69,7 @@ namespace OnboardMemoryManager.Components
             set
             {
                 SetValue(ChargeStateProperty, value);
+                setToolTip();
                 render();
             }
             get { return (CHARGE_STATE)GetValue(ChargeStateProperty); }

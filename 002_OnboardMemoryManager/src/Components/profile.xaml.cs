@@ -127,6 +127,8 @@ namespace OnboardMemoryManager.Components
             // This is a static method, so we need to cast the DependencyObject to a Profile 
             // so we can get a hold of the new lighting options and assign them.
             ( d as Profile ).LightingOptions = e.NewValue as ObservableCollection<LightingOption>;
+            // The setter above returns early when SetValue came first, so the change is raised here.
+            ( d as Profile ).OnPropertyChanged( "LightingEffect" );
         }
 
         ///////////////////////////////////////////////////////////////////////////

@@ -153,15 +153,14 @@ namespace OnboardMemoryManager.Controllers
                         {
                             var zoneInfo = await rgbEffects.GetZoneInfo(i);
 
-                            //If we found a zone that the host software can adjust, we can support lighting
-                            IsSupported = true;
-
                             // Only these locations go into _zoneList, and they keep their device
                             // zone indices.
                             if (zoneInfo.location_effect == Feature8070.LOCATION_EFFECT.PRIMARY || zoneInfo.location_effect == Feature8070.LOCATION_EFFECT.LOGO ||
                                 zoneInfo.location_effect == Feature8070.LOCATION_EFFECT.LEFT_SIDE || zoneInfo.location_effect == Feature8070.LOCATION_EFFECT.RIGHT_SIDE ||
                                 zoneInfo.location_effect == Feature8070.LOCATION_EFFECT.COMBINED)
                             {
+                                //If we found a zone that the host software can adjust, we can support lighting
+                                IsSupported = true;
                                 _zoneList.Add(i);
                             }
                         }

@@ -98,7 +98,7 @@ namespace OnboardMemoryManager.Controllers
             }
             catch (ResponseError e)
             {
-                // The error is reported but not rethrown, so the steps below still run.
+                // The error is reported but not rethrown. The entries stay modified and unwritten.
                 Console.WriteLine("Exception caught in profile directory write, {0}\nError code: {1}\nRequest: {2}\nResponse {3}", e.Message, e.ErrorCode, e.Request, e.Response);
                 
                 // The message box is shown on the UI thread, since Write may continue off it.
@@ -109,6 +109,7 @@ namespace OnboardMemoryManager.Controllers
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
                 });
+                return;
             }
 
             // Clear virtual flags to allow user to swap onboard mode

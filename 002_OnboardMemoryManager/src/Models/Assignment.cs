@@ -14,6 +14,7 @@ namespace OnboardMemoryManager.Models
         private bool _enabled = true;
         private ObservableCollection<Action> _actions;
         private bool _profileCycleWarning;
+        private int actionIndex = -1;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -26,8 +27,9 @@ namespace OnboardMemoryManager.Models
         {
             Actions = new ObservableCollection<Action>();
             visibleIndex = visible_index;
-            // An index outside 0..Actions.Count-1, including -1, leaves Action null rather than
-            // throwing.
+            // The index picks Action once Actions holds it (see Actions). An index outside
+            // 0..Actions.Count-1, including -1, leaves Action null rather than throwing.
+            actionIndex = action_index;
             if (action_index > -1 && action_index < Actions.Count)
                 action = Actions[action_index];
             _enabled = enabled;
@@ -86,7 +88,8 @@ namespace OnboardMemoryManager.Models
 
         /// <summary>
         /// Replacing the whole collection raises "Actions"; adding or removing items is reported by
-        /// the collection's own CollectionChanged.
+        /// the collection's own CollectionChanged. While Action is null, the collection's item at
+        /// the constructor's action index becomes the Action.
         /// </summary>
         public ObservableCollection<Action> Actions
         {
@@ -96,6 +99,8 @@ namespace OnboardMemoryManager.Models
                 if (value != _actions)
                 {
                     _actions = value;
+                    if (action == null && actionIndex > -1 && actionIndex < _actions?.Count)
+                        Action = _actions[actionIndex];
                     OnPropertyChanged("Actions");
                 }
             }

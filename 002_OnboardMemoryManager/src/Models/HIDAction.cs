@@ -103,8 +103,8 @@ namespace OnboardMemoryManager.Models
             POWER = 0x0130,
             SLEEP = 0x0132,
             PLAY_PAUSE = 0x0CCD,
-            PREVIOUS_TRACK = 0x0CB5,
-            NEXT_TRACK = 0x0CB6,
+            PREVIOUS_TRACK = 0x0CB6,
+            NEXT_TRACK = 0x0CB5,
             MUTE = 0x0CE2,
             VOLUME_UP = 0x0CE9,
             VOLUME_DOWN = 0x0CEA

@@ -34,7 +34,7 @@ namespace OnboardMemoryManager.Models
             if (cancellation_token_origin != null) // If there is one passed in, create a linked one so we know when it is canceled.
                 _cancellation_token_source = CancellationTokenSource.CreateLinkedTokenSource(cancellation_token_origin.Token);
             else // otherwise create a new one.
-                _cancellation_token_source = CancellationTokenSource.CreateLinkedTokenSource();
+                _cancellation_token_source = new CancellationTokenSource();
 
             // A null handle is accepted here, but IsConnected, Id, Index and the Get methods
             // dereference it and would throw NullReferenceException.
@@ -51,9 +51,13 @@ namespace OnboardMemoryManager.Models
         {
             if (disposing)
             {
-                // Only the linked source created here is disposed; the origin source stays with
+                // Only the source created here is disposed; the origin source stays with
                 // the caller.
                 _cancellation_token_source.Dispose();
+                if (_hidppDevice != null)
+                {
+                    _hidppDevice.ConnectionChanged -= OnConnectionChanged;
+                }
             }
 
             base.Dispose(disposing);

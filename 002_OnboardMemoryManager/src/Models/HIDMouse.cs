@@ -178,9 +178,8 @@ namespace OnboardMemoryManager.Models
                         CancellationTokenSrc.Token);
 			}, CancellationTokenSrc.Token);
 
-			// StartNew with an async lambda returns a Task<Task>, so this await completes at the
-			// lambda's first await. DPI and mode reads may still be running when lighting starts
-			// and when Loaded fires.
+			// StartNew with an async lambda returns a Task<Task>; Unwrap waits for the whole lambda,
+			// so the DPI, mode and active profile are read before lighting starts and Loaded fires.
 			await Task.Factory.StartNew(async () =>
             {
                 Feature2201 feature2201 = hidppDevice.GetFeature<Feature2201>();
@@ -194,10 +193,10 @@ namespace OnboardMemoryManager.Models
                 Feature8100 feature8100 = hidppDevice.GetFeature<Feature8100>();
                 {
                     // _host_mode_poll_timer is null when no WPF Application existed at
-                    // construction, and Start would then throw. Feature8100 is used here without a
+                    // construction, and is then not started. Feature8100 is used here without a
                     // null check.
                     base.IsInHostMode = await feature8100.GetOnboardMode() == Feature8100.ONBOARD_MODE.HOST;
-                    _host_mode_poll_timer.Start();
+                    _host_mode_poll_timer?.Start();
 
                     var index = await feature8100.GetActiveProfile();
                     {
@@ -217,7 +216,7 @@ namespace OnboardMemoryManager.Models
                         feature8100.OnActiveResolutionChangeBroadcast += onActiveResolutionChanged;
                     }
                 }
-            }, CancellationTokenSrc.Token);
+            }, CancellationTokenSrc.Token).Unwrap();
 
             (await Task.Factory.StartNew(async () =>
             {
@@ -235,7 +234,7 @@ namespace OnboardMemoryManager.Models
             if (disposing)
             {
                 // The timer is null when no Application existed at construction.
-                _host_mode_poll_timer.Stop();
+                _host_mode_poll_timer?.Stop();
 
                 // Profiles are disposed on the dispatcher thread. A failing Dispose is swallowed
                 // so the remaining profiles still get disposed and the list is cleared.
@@ -447,9 +446,8 @@ namespace OnboardMemoryManager.Models
             if (onboard_profiles != null)
             {
                 await onboard_profiles.SetOnboardMode(Feature8100.ONBOARD_MODE.HOST);
-                // IsInHostMode is set to false here. The poll timer later overwrites it with the
-                // mode the device reports.
-                IsInHostMode = false;
+                // The poll timer later overwrites it with the mode the device reports.
+                IsInHostMode = true;
             }
         }
 
