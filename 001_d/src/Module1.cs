@@ -686,9 +686,9 @@ internal partial class Module1
             config.capability = (garlanix.hidppio.Feature8071.NV_CAPABILITIES)((byte)(*(int*)((long)(native) + 8)));
             config.capability_state = (garlanix.hidppio.Feature8071.NV_CAPABILITY_STATE)((byte)(*(int*)((long)(native) + 12)));
             config.timeout_s = *(byte*)((long)(native) + 16);
-            // Copies exactly one byte starting at offset 17, right after the one-byte timeout at
-            // 16.
-            config.res_block_1 = new garlanix.hidppio.re((sbyte*)((long)(native) + 17), (uint)1);
+            // Copies the 12 reserved bytes starting at offset 17, right after the one-byte timeout
+            // at 16, so the fields fill the same 15 bytes as in the other readers.
+            config.res_block_1 = new garlanix.hidppio.re((sbyte*)((long)(native) + 17), (uint)12);
         }
         // The lock is set before the native holder is torn down. The native pointer must not be
         // used after this point, because the holder is deleted below.
