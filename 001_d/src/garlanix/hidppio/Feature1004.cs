@@ -21,14 +21,14 @@ namespace garlanix.hidppio
         /// <summary>
         /// Raises BatteryStatusBroadcast. It does nothing when no one has subscribed.
         /// </summary>
-        protected void raise_BatteryStatusBroadcast(BatteryStatus value0)
+        protected void raise_BatteryStatusBroadcast(BatteryStatus status)
         {
             // The handler is copied to a local first, so a subscriber removed between the null
             // check and the call cannot cause a null invocation.
             System.Action<BatteryStatus> handler = BatteryStatusBroadcast;
             if (handler != null)
             {
-                handler(value0);
+                handler(status);
             }
         }
 

@@ -30,12 +30,12 @@ namespace garlanix.hidppio
         /// Raises Movement. The handler is copied to a local first, so a concurrent unsubscribe
         /// cannot make it null between the check and the call.
         /// </summary>
-        protected void raise_Movement(WheelMovement value0)
+        protected void raise_Movement(WheelMovement movement)
         {
             System.Action<WheelMovement> handler = Movement;
             if (handler != null)
             {
-                handler(value0);
+                handler(movement);
             }
         }
 

@@ -35,12 +35,12 @@ namespace garlanix.hidppio
         /// Raises OnSyncEffectBroadcast. Copying to a local guards against a concurrent unsubscribe
         /// between the check and the call.
         /// </summary>
-        protected void raise_OnSyncEffectBroadcast(SyncEffectEvent value0)
+        protected void raise_OnSyncEffectBroadcast(SyncEffectEvent sync_event)
         {
             System.Action<SyncEffectEvent> handler = OnSyncEffectBroadcast;
             if (handler != null)
             {
-                handler(value0);
+                handler(sync_event);
             }
         }
 
@@ -213,8 +213,7 @@ namespace garlanix.hidppio
             internal void set_data(EffectData effect_data)
             {
                 effect_id = effect_data.effect_id;
-                ByteBuffer effect_data_data = effect_data.data;
-                data = effect_data_data.Clone();
+                data = effect_data.data.Clone();
             }
 
             internal void set_effect_id(EFFECT_ID _effect_id)

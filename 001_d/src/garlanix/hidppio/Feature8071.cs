@@ -408,9 +408,8 @@ namespace garlanix.hidppio
 				internal void set_data(EffectData effect_data)
 				{
 					effect_id = effect_data.effect_id;
-					ByteBuffer obj = effect_data.data;
 					// Clones the buffer so the copy and its source never share parameter bytes.
-					data = obj.Clone();
+					data = effect_data.data.Clone();
 				}
 
 				internal void set_effect_id(EFFECT_ID _effect_id)
@@ -432,11 +431,9 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
 						// Colour is read from bytes 0 to 2 as red, green and blue with full alpha.
 						// It is returned boxed, and there is no setter.
-						Color result = Color.FromArgb(obj[0], obj[1], obj[2]);
-						return result;
+						return Color.FromArgb(data[0], data[1], data[2]);
 					}
 				}
 
@@ -444,14 +441,12 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
 						// Byte 3 holds the animation; its position follows the three colour bytes.
-						return (COLOR_ANIMATION)obj[3];
+						return (COLOR_ANIMATION)data[3];
 					}
 					set
 					{
-						ByteBuffer obj = data;
-						obj[3] = (byte)value;
+						data[3] = (byte)value;
 					}
 				}
 
@@ -478,9 +473,7 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
-						Color result = Color.FromArgb(obj[0], obj[1], obj[2]);
-						return result;
+						return Color.FromArgb(data[0], data[1], data[2]);
 					}
 				}
 
@@ -488,13 +481,11 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
-						return obj[3];
+						return data[3];
 					}
 					set
 					{
-						ByteBuffer obj = data;
-						obj[3] = (byte)value;
+						data[3] = (byte)value;
 					}
 				}
 
@@ -519,7 +510,7 @@ namespace garlanix.hidppio
 						// Period is big-endian across data[5] and data[6]. For example, 1000
 						// (0x03E8) stores 0x03 and 0xE8, and speed then reads 232, because speed
 						// is the low byte alone.
-						return ((int)data[5] << 8) | data[6];
+						return (data[5] << 8) | data[6];
 					}
 					set
 					{
@@ -586,9 +577,7 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
-						Color result = Color.FromArgb(obj[0], obj[1], obj[2]);
-						return result;
+						return Color.FromArgb(data[0], data[1], data[2]);
 					}
 				}
 
@@ -596,11 +585,9 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
 						// Stop colour uses bytes 3 to 5, after the start colour. Data[6] onward
 						// holds speed, intensity, animation and the period's high byte.
-						Color result = Color.FromArgb(obj[3], obj[4], obj[5]);
-						return result;
+						return Color.FromArgb(data[3], data[4], data[5]);
 					}
 				}
 
@@ -611,7 +598,7 @@ namespace garlanix.hidppio
 						// The period's high byte sits in data[9] and its low byte in data[6], so
 						// the two are not adjacent. For example, 1500 (0x05DC) stores 0x05 in
 						// data[9] and 0xDC in data[6].
-						return ((int)data[9] << 8) | data[6];
+						return (data[9] << 8) | data[6];
 					}
 					set
 					{
@@ -677,9 +664,7 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
-						Color result = Color.FromArgb(obj[0], obj[1], obj[2]);
-						return result;
+						return Color.FromArgb(data[0], data[1], data[2]);
 					}
 				}
 
@@ -687,11 +672,9 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
 						// Star colour occupies bytes 3 to 5, right after the sky colour in bytes 0
 						// to 2.
-						Color result = Color.FromArgb(obj[3], obj[4], obj[5]);
-						return result;
+						return Color.FromArgb(data[3], data[4], data[5]);
 					}
 				}
 
@@ -713,9 +696,7 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
-						Color result = Color.FromArgb(obj[0], obj[1], obj[2]);
-						return result;
+						return Color.FromArgb(data[0], data[1], data[2]);
 					}
 				}
 
@@ -723,9 +704,7 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
-						Color result = Color.FromArgb(obj[3], obj[4], obj[5]);
-						return result;
+						return Color.FromArgb(data[3], data[4], data[5]);
 					}
 				}
 
@@ -735,7 +714,7 @@ namespace garlanix.hidppio
 					{
 						// Delay is big-endian in data[6] and data[7]. For example, 300 (0x012C)
 						// stores 0x01 and 0x2C.
-						return ((int)data[6] << 8) | data[7];
+						return (data[6] << 8) | data[7];
 					}
 					set
 					{
@@ -773,9 +752,7 @@ namespace garlanix.hidppio
 				{
 					get
 					{
-						ByteBuffer obj = data;
-						Color result = Color.FromArgb(obj[0], obj[1], obj[2]);
-						return result;
+						return Color.FromArgb(data[0], data[1], data[2]);
 					}
 				}
 
@@ -785,7 +762,7 @@ namespace garlanix.hidppio
 					{
 						// Period is big-endian in data[3] and data[4], and speed reads only
 						// data[4]. Values above 65535 lose their upper bits.
-						return ((int)data[3] << 8) | data[4];
+						return (data[3] << 8) | data[4];
 					}
 					set
 					{
@@ -1106,15 +1083,14 @@ namespace garlanix.hidppio
 				}
 			}
 
-			[SpecialName]
-			protected void raise_OnEffectSyncBroadcast(EffectSyncEvent value0)
+			protected void raise_OnEffectSyncBroadcast(EffectSyncEvent sync_event)
 			{
 				// Copying the delegate to a local keeps a concurrent remove from clearing it
 				// between the null check and the call.
 				Action<EffectSyncEvent> action = on_effect_sync_broadcast;
 				if (action != null)
 				{
-					action(value0);
+					action(sync_event);
 				}
 			}
 
@@ -1132,13 +1108,12 @@ namespace garlanix.hidppio
 				}
 			}
 
-			[SpecialName]
-			protected void raise_OnUserActivityBroadcast(UserActivityEvent value0)
+			protected void raise_OnUserActivityBroadcast(UserActivityEvent activity_event)
 			{
 				Action<UserActivityEvent> action = on_user_activity_broadcast;
 				if (action != null)
 				{
-					action(value0);
+					action(activity_event);
 				}
 			}
 		}
