@@ -3,7 +3,7 @@ using System;
 namespace OnboardMemoryManager
 {
     /// <summary>
-    /// An entry point with an empty body. The Program class in Loader.cs holds the startup logic.
+    /// An entry point with an empty body. The Program class in Program.cs holds the startup logic.
     /// </summary>
     class Sentry
     {

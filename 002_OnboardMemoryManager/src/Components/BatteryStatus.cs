@@ -190,7 +190,7 @@ namespace OnboardMemoryManager.Components
                 var geometryDrawing = new GeometryDrawing(
                     new SolidColorBrush(getRelativeColor(Percent / 100f)),
                     new Pen(),
-                    new RectangleGeometry(new Rect(.090 * Width, .318 * Height, (double)(Percent * .772 * Width / 100), .364 * Height))
+                    new RectangleGeometry(new Rect(.090 * Width, .318 * Height, Percent * .772 * Width / 100, .364 * Height))
                 );
 
                 drawingGroup.Children.Add(geometryDrawing);
@@ -205,7 +205,7 @@ namespace OnboardMemoryManager.Components
                     var outlineColor = Color.FromArgb(
                         255,
                         (byte)(255 * oscillation),
-                        (byte)0,
+                        0,
                         (byte)(62 * oscillation)
                         );
                     // Fills the whole bounds. The opacity mask below keeps only the mask image's
@@ -228,10 +228,10 @@ namespace OnboardMemoryManager.Components
                     // Pulses between 0.25 and 1, a deeper swing than the empty warning.
                     var oscillation = (Math.Sin(oscillationValue * (Math.PI / 2)) * 3 / 4) + .25;
                     var outlineColor = Color.FromArgb(
-                        (byte)255,
+                        255,
                         (byte)(255 * oscillation),
                         (byte)(247 * oscillation),
-                        (byte)0
+                        0
                         );
                     var indicatorGeometryDrawing = new GeometryDrawing(
                         new SolidColorBrush(outlineColor),

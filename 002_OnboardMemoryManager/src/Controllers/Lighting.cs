@@ -65,7 +65,7 @@ namespace OnboardMemoryManager.Controllers
             Options.Clear();
             if (canSupportLighting())
             {
-                if(await _hidDevice.HidppDeviceHandle.HasFeature(0x8071))
+                if(await _hidDevice.HidppDeviceHandle.HasFeature(Feature8071.FeatureId))
                 {
                     var rgbEffects = _hidDevice.HidppDeviceHandle.GetFeature<garlanix.hidppio.Feature8071>();
                     var ledDeviceInfo = await rgbEffects.GetDeviceInfo();
@@ -137,7 +137,7 @@ namespace OnboardMemoryManager.Controllers
                         }
                     }
                 }
-                else if (await _hidDevice.HidppDeviceHandle.HasFeature(0x8070))
+                else if (await _hidDevice.HidppDeviceHandle.HasFeature(Feature8070.FeatureId))
                 {
                     var rgbEffects = _hidDevice.HidppDeviceHandle.GetFeature<garlanix.hidppio.Feature8070>();
 

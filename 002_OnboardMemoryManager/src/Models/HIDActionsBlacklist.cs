@@ -26,7 +26,6 @@ namespace OnboardMemoryManager.Models {
         public static List<HIDActionBlacklistItem> Items {
             get
             {
-                var app = System.Windows.Application.Current;
                 return new List<HIDActionBlacklistItem>()
                 {
                     
