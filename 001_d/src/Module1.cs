@@ -688,7 +688,7 @@ internal partial class Module1
             config.timeout_s = *(byte*)((long)(native) + 16);
             // Copies the 12 reserved bytes starting at offset 17, right after the one-byte timeout
             // at 16, so the fields fill the same 15 bytes as in the other readers.
-            config.res_block_1 = new garlanix.hidppio.re((sbyte*)((long)(native) + 17), (uint)12);
+            config.res_block_1 = new garlanix.hidppio.ByteBuffer((sbyte*)((long)(native) + 17), 12u);
         }
         // The lock is set before the native holder is torn down. The native pointer must not be
         // used after this point, because the holder is deleted below.
@@ -780,7 +780,7 @@ internal partial class Module1
             config.access_mode = garlanix.hidppio.Feature8071.ACCESS_MODE.GET;
             config.sw_control_flags = *(byte*)((long)(native) + 8);
             config.event_notification_flags = *(byte*)((long)(native) + 9);
-            config.res_block_1 = new garlanix.hidppio.re((sbyte*)((long)(native) + 10), (uint)13);
+            config.res_block_1 = new garlanix.hidppio.ByteBuffer((sbyte*)((long)(native) + 10), 13u);
         }
         // The wait handle is set whether or not the copy happened.
         j.SWControlConfigHandlerClass.m_lock.Set();
@@ -810,7 +810,7 @@ internal partial class Module1
             config.rgb_power_mode_flags = *(ushort*)((long)(native) + 8);
             config.rgb_no_act_timeout_to_p_save = *(ushort*)((long)(native) + 10);
             config.rgb_no_act_timeout_to_off = *(ushort*)((long)(native) + 12);
-            config.res_block_1 = new garlanix.hidppio.re((sbyte*)((long)(native) + 14), (uint)9);
+            config.res_block_1 = new garlanix.hidppio.ByteBuffer((sbyte*)((long)(native) + 14), 9u);
         }
         // The release order matches the other readers: set the lock, run dwj, clear the control
         // word, delete the 8-byte holder.
@@ -839,7 +839,7 @@ internal partial class Module1
         {
             mode.access_mode = garlanix.hidppio.Feature8071.ACCESS_MODE.GET;
             mode.power_mode = (garlanix.hidppio.Feature8071.RGBPowerMode.RGB_POWER_MODE)((byte)(*(int*)((long)(native) + 8)));
-            mode.res_block_1 = new garlanix.hidppio.re((sbyte*)((long)(native) + 12), (uint)14);
+            mode.res_block_1 = new garlanix.hidppio.ByteBuffer((sbyte*)((long)(native) + 12), 14u);
         }
         // As in the other readers, the native pointer must not be used after dwh and the delete
         // below.
