@@ -191,31 +191,27 @@ namespace OnboardMemoryManager.Models
                 }
 
                 Feature8100 feature8100 = hidppDevice.GetFeature<Feature8100>();
+                // _host_mode_poll_timer is null when no WPF Application existed at
+                // construction, and is then not started. Feature8100 is used here without a
+                // null check.
+                base.IsInHostMode = await feature8100.GetOnboardMode() == Feature8100.ONBOARD_MODE.HOST;
+                _host_mode_poll_timer?.Start();
+
+                var index = await feature8100.GetActiveProfile();
+                // This must run after the profiles were added above, because
+                // getProfileForSector only searches the Profiles list.
+                ActiveProfile = getProfileForSector(index);
+
+                HIDProfile hid_profile = ActiveProfile as HIDProfile;
+                if (hid_profile != null)
                 {
-                    // _host_mode_poll_timer is null when no WPF Application existed at
-                    // construction, and is then not started. Feature8100 is used here without a
-                    // null check.
-                    base.IsInHostMode = await feature8100.GetOnboardMode() == Feature8100.ONBOARD_MODE.HOST;
-                    _host_mode_poll_timer?.Start();
-
-                    var index = await feature8100.GetActiveProfile();
-                    {
-                        // This must run after the profiles were added above, because
-                        // getProfileForSector only searches the Profiles list.
-                        ActiveProfile = getProfileForSector(index);
-
-                        HIDProfile hid_profile = ActiveProfile as HIDProfile;
-                        if (hid_profile != null)
-                        {
-                            hid_profile.SetKnownDPI(CurrentDPI);
-                        }
-
-                        // The broadcast handlers are attached only after the first active profile
-                        // and DPI are read. Broadcasts arriving earlier are not seen.
-                        feature8100.OnProfileActivateBroadcast += onProfileActivated;
-                        feature8100.OnActiveResolutionChangeBroadcast += onActiveResolutionChanged;
-                    }
+                    hid_profile.SetKnownDPI(CurrentDPI);
                 }
+
+                // The broadcast handlers are attached only after the first active profile
+                // and DPI are read. Broadcasts arriving earlier are not seen.
+                feature8100.OnProfileActivateBroadcast += onProfileActivated;
+                feature8100.OnActiveResolutionChangeBroadcast += onActiveResolutionChanged;
             }, CancellationTokenSrc.Token).Unwrap();
 
             (await Task.Factory.StartNew(async () =>
@@ -523,11 +519,9 @@ namespace OnboardMemoryManager.Models
             {
 				Dispatcher.Invoke(() => { ActiveProfile = getProfileForSector(sector);
                     HIDProfile hidProfile = ActiveProfile as HIDProfile;
+                    if (hidProfile != null && hidProfile.SavedDefaultDPI != null)
                     {
-                        if (hidProfile != null && hidProfile.SavedDefaultDPI != null)
-                        {
-                            this.CurrentDPI = hidProfile.SavedDefaultDPI.SavedValue;
-                        }
+                        this.CurrentDPI = hidProfile.SavedDefaultDPI.SavedValue;
                     }
 				}, System.Windows.Threading.DispatcherPriority.Normal, CancellationTokenSrc.Token);
             }
@@ -536,13 +530,11 @@ namespace OnboardMemoryManager.Models
         private void onActiveResolutionChanged(int index)
         {
             HIDProfile hidProfile = ActiveProfile as HIDProfile;
+            if (hidProfile != null)
             {
-                if (hidProfile != null)
-                {
-                    // The broadcast index is used directly as an index into DPIs. An index outside
-                    // the list throws.
-                    this.CurrentDPI = hidProfile.DPIs[index].SavedValue;
-                }
+                // The broadcast index is used directly as an index into DPIs. An index outside
+                // the list throws.
+                this.CurrentDPI = hidProfile.DPIs[index].SavedValue;
             }
         }
 
