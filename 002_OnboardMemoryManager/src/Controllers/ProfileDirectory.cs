@@ -25,7 +25,7 @@ namespace OnboardMemoryManager.Controllers
         {
             _device = hidMouse;
 
-            var hidppProthandler = _device.HidppDeviceHandle.GetFeature<Feature8100>();
+            var onboardProfiles = _device.HidppDeviceHandle.GetFeature<Feature8100>();
 
             // The constructor blocks until the read finishes. Cancelling the token throws
             // OperationCanceledException from Wait, and a fault inside surfaces as
@@ -33,7 +33,7 @@ namespace OnboardMemoryManager.Controllers
             Task.Run(async () =>
             {
                 //Fetch profile directory synchronously
-                _profilesInfo = await hidppProthandler.GetOnboardProfilesInfo();
+                _profilesInfo = await onboardProfiles.GetOnboardProfilesInfo();
 
                 List<Feature8100.OnboardProfileDirectoryEntry> directory;
 
@@ -41,7 +41,7 @@ namespace OnboardMemoryManager.Controllers
                 {
                     // Only the exact "CRC Checksum Failed" message is treated as an empty
                     // directory. Other errors propagate.
-                    directory = new List<Feature8100.OnboardProfileDirectoryEntry>((await (hidppProthandler.ReadProfileDirectory())).values);
+                    directory = new List<Feature8100.OnboardProfileDirectoryEntry>((await onboardProfiles.ReadProfileDirectory()).values);
                 }
                 catch (Exception ex) when (ex.Message == "CRC Checksum Failed")
                 {
@@ -93,8 +93,8 @@ namespace OnboardMemoryManager.Controllers
 
             try
             {
-                var hidppProthandler = _device.HidppDeviceHandle.GetFeature<Feature8100>();
-                await hidppProthandler.WriteProfileDirectory(new List<Feature8100.OnboardProfileDirectoryEntry>(directory));
+                var onboardProfiles = _device.HidppDeviceHandle.GetFeature<Feature8100>();
+                await onboardProfiles.WriteProfileDirectory(new List<Feature8100.OnboardProfileDirectoryEntry>(directory));
             }
             catch (ResponseError e)
             {

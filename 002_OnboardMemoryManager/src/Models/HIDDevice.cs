@@ -159,7 +159,7 @@ namespace OnboardMemoryManager.Models
             // use the handle's ProductId.
             if ((await _hidppDevice.ProtocolVersion).Major >= 2)
             {
-                return ((await _hidppDevice.GetFeature<Feature0003>().GetDeviceInfo())).model_id;
+                return (await _hidppDevice.GetFeature<Feature0003>().GetDeviceInfo()).model_id;
             }
 
             return _hidppDevice.ProductId;
